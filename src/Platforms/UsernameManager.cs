@@ -1,10 +1,4 @@
-using Android.Content;
-using Android.OS;
-using Android.Util;
-using Android.Views;
-using Android.Widget;
 using EvraBex.Platforms;
-using Xamarin.Essentials;
 
 
 namespace EvraBex.Platforms

@@ -172,7 +172,7 @@ namespace EvraBex.ViewModels
                                         FileImg!.GetStream().CopyTo(ms);
                                         return ms;
                                     }
-                                }))().ToArray(), Settings.UserName + "jpg", FileSystem.Current.AppDataDirectory);
+                                }))().ToArray(), Settings.UserName + ".jpg", FileSystem.Current.AppDataDirectory);
                             }
 
 
@@ -223,8 +223,9 @@ namespace EvraBex.ViewModels
                         if (MediaPicker.Default.IsCaptureSupported)
                         {
                             FileResult FileImg = await MediaPicker.Default.PickPhotoAsync();
+                            this.FileImg = new MediaFile(FileImg.FullPath, () => File.OpenRead(FileImg.FullPath));
 
-                            var localFilePath = Path.Combine(FileSystem.AppDataDirectory, Settings.UserName.Replace('/', '-') + "jpg");
+                            var localFilePath = Path.Combine(FileSystem.AppDataDirectory, Username.Replace('/', '-') + ".jpg");
                             using (var sourceStream = await FileImg.OpenReadAsync())
                                 using (FileStream localFileStream = File.OpenWrite(localFilePath))
                                 {
@@ -277,6 +278,7 @@ namespace EvraBex.ViewModels
 
                             if (FileImg != null)
                             {
+                                this.FileImg = new MediaFile(FileImg.FullPath, () => File.OpenRead(FileImg.FullPath));
                                 var localFilePath = Path.Combine(FileSystem.CacheDirectory, FileImg.FileName);
                                 IsBusy = true;
                                 using (var sourceStream = await FileImg.OpenReadAsync())

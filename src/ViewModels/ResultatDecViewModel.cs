@@ -5,7 +5,6 @@ using System.Runtime.CompilerServices;
 using System.Windows.Input;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Xaml;
-using Xamarin.Essentials;
 using EvraBex.Models;
 using EvraBex.Helpers;
 using EvraBex.Services;

@@ -6,7 +6,6 @@ using System.Runtime.CompilerServices;
 using System.Windows.Input;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Xaml;
-using Xamarin.Essentials;
 using EvraBex;
 using EvraBex.Models;
 using EvraBex.Services;

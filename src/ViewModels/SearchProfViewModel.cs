@@ -6,7 +6,6 @@ using System.Windows.Input;
 using EvraBex;
 using EvraBex.Models;
 using EvraBex.Services;
-using Xamarin.Essentials;
 using EvraBex.Helpers;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Xaml;

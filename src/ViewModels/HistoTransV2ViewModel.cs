@@ -14,7 +14,7 @@ using EvraBex.Helpers;
 
 namespace EvraBex.ViewModels
 {
-    public class HistoTransViewModel : INotifyPropertyChanged
+    public class HistoTransV2ViewModel : INotifyPropertyChanged
     {
         IList<Transcript> _Trans;
 
@@ -72,13 +72,13 @@ namespace EvraBex.ViewModels
 
         readonly ApiServices _apiServices = new ApiServices();
 
-        public async void ChargerTrans(string Mode)
+        public async void ChargerTrans(string Matricule, string Role, string Mode)
         {
             string token = Settings.AccessToken;
 
             IsBusy = true;
 
-            Trans = await _apiServices.GetTrancript(token, Settings.UserName, Settings.NSes, "0");
+            Trans = await _apiServices.GetTrancript(token, Matricule, Settings.NSes, Mode);
 
 
 

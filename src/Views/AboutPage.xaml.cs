@@ -1,0 +1,9 @@
+namespace EvraBex.Views;
+
+public partial class AboutPage : ContentPage
+{
+    public AboutPage()
+    {
+        InitializeComponent();
+    }
+}

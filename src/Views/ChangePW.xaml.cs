@@ -1,0 +1,9 @@
+namespace EvraBex.Views;
+
+public partial class ChangePW : ContentPage
+{
+    public ChangePW()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,9 @@
+namespace EvraBex.Views;
+
+public partial class RegisterPhoto : ContentPage
+{
+    public RegisterPhoto()
+    {
+        InitializeComponent();
+    }
+}

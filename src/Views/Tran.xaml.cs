@@ -1,0 +1,9 @@
+namespace EvraBex.Views;
+
+public partial class Tran : ContentPage
+{
+    public Tran()
+    {
+        InitializeComponent();
+    }
+}
