@@ -90,8 +90,8 @@ public static class Server
             }
             return Response("Success", register ? "Account created" : "Profile updated");
         }
-        app.MapPost("/api/Account/Register", (HttpContext ctx) => SaveUser(ctx, true));
-        app.MapPost("/api/Account/Update", (HttpContext ctx) => SaveUser(ctx, false));
+        app.MapPost("/api/Account/Register", (HttpContext ctx, HttpRequest request) => SaveUser(ctx, true));
+        app.MapPost("/api/Account/Update", (HttpContext ctx, HttpRequest request) => SaveUser(ctx, false));
 
         app.MapPost("/api/Account/SendMailResetPW", (string Matricule) =>
         {

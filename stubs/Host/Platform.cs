@@ -28,6 +28,14 @@ public static class Platform
     public static string NextPhoto { get; set; }
 
     static bool patched;
+    static IMauiContext Context;
+
+    static PlainHandler Handler()
+    {
+        var handler = new PlainHandler();
+        handler.SetMauiContext(Context);
+        return handler;
+    }
 
     /// <summary>
     /// Starts the app as a phone does: dispatcher, Essentials, services, application, window.
@@ -61,9 +69,8 @@ public static class Platform
             var app = (Application)services.GetRequiredService<IApplication>();
             application.Application = app;
             Window = (Window)((IApplication)app).CreateWindow(new ActivationState(context));
-            var handler = new PlainHandler();
-            handler.SetMauiContext(context);
-            Window.Handler = handler;
+            Context = context;
+            Window.Handler = Handler();
             ((IWindow)Window).Created();
             ((IWindow)Window).Activated();
             Realize();
@@ -77,6 +84,9 @@ public static class Platform
     {
         if (Shell.CurrentItem?.CurrentItem?.CurrentItem is IShellContentController content)
             content.GetOrCreateContent();
+        foreach (var element in new Element[] { Shell, Shell.CurrentPage }.Concat(Shell.Navigation.NavigationStack).Concat(Shell.Navigation.ModalStack))
+            if (element != null && element.Handler == null)
+                element.Handler = Handler();
     }
 
     static void SetEssential(Type type, string setter, object implementation) =>
@@ -132,7 +142,7 @@ public sealed class UiThread : SynchronizationContext
         try
         {
             action();
-            var deadline = DateTime.UtcNow.AddSeconds(30);
+            var deadline = DateTime.UtcNow.AddSeconds(15);
             while (DateTime.UtcNow < deadline)
             {
                 if (queue.TryTake(out var work, 20))
@@ -219,10 +229,16 @@ public class AlertProxy : DispatchProxy
     }
 }
 
-class PlainHandler : ElementHandler<IElement, object>
+/// <summary>A handler with no native view: the window and pages get one, as a renderer gives them.</summary>
+class PlainHandler : ElementHandler<IElement, object>, IViewHandler
 {
     public PlainHandler() : base(new PropertyMapper<IElement, PlainHandler>()) { }
     protected override object CreatePlatformElement() => new object();
+    public bool HasContainer { get; set; }
+    public object ContainerView => null;
+    IView IViewHandler.VirtualView => VirtualView as IView;
+    public Size GetDesiredSize(double widthConstraint, double heightConstraint) => Size.Zero;
+    public void PlatformArrange(Rect frame) { }
 }
 
 /// <summary>Preferences kept in a JSON file, so settings survive a restart.</summary>
