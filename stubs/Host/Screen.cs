@@ -20,7 +20,7 @@ public static class Screen
         var sb = new StringBuilder($"== {page.Title} ==\n");
         var section = Platform.Shell.CurrentItem?.CurrentItem;
         var tabs = section?.Items.Where(c => c.IsVisible).ToList();
-        if (tabs?.Count > 1)
+        if (tabs?.Count > 1 && page.Navigation.NavigationStack.Count <= 1)
             sb.AppendLine("tabs: " + string.Join(" | ", tabs.Select(t => t == section.CurrentItem ? $"*{t.Title}*" : t.Title)));
         if (page.ToolbarItems.Count > 0)
             sb.AppendLine("toolbar: " + string.Join(" ", page.ToolbarItems.Select(t => $"[{t.Text}]")));
