@@ -78,7 +78,7 @@ public class RecordTests : AppTest
         Login("E2001", "lina2024");
         var own = Do("menu My Results", "menu All. Transcript");
         Assert.Contains("2023/2024\nLina Jaziri", own);
-        Assert.Contains("#4 Corporate Finance | Regular | 3 | F  | 0", own);
+        Assert.Contains("#4 S1 | Corporate Finance | Regular | 3 | F  | 0", own);
         Assert.Contains("T.Cum. Earned crd:9", own);
         Assert.Contains("Cum. GPA:2.75", own);
 
@@ -87,7 +87,7 @@ public class RecordTests : AppTest
         var searched = Do("menu Search Student", "type Id E2002", "tap Search", "tap Transcript 1");
         Assert.Contains("== All. Transcript ==", searched);
         Assert.Contains("Omar Ben Ali", searched);
-        Assert.Contains("#2 Corporate Finance | Retake | 3 | B  | 3", searched);
+        Assert.Contains("#2 S1 | Corporate Finance | Retake | 3 | B  | 3", searched);
     }
 
     [Fact]

@@ -2,6 +2,8 @@ namespace EvraBex.Models
 {
     public class Transcript
     {
+        /// <summary>The row's semester as shown in the history list ("S1").</summary>
+        public string Key { get; set; }
         public string Matricule { get; set; }
         public string NmPm { get; set; }
         public string AnnUniv { get; set; }

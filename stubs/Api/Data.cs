@@ -83,7 +83,7 @@ public class SchoolData
             var year = cumulative.Where(o => o.Row.AnnUniv == r.Row.AnnUniv).ToList();
             yield return new
             {
-                r.Row.Matricule, NmPm = person?.Name, r.Row.AnnUniv, r.Row.Semestre, r.Row.CodeMat,
+                Key = "S" + r.Row.Semestre, r.Row.Matricule, NmPm = person?.Name, r.Row.AnnUniv, r.Row.Semestre, r.Row.CodeMat,
                 Course(r.Row.CodeMat)?.Matière, r.Row.TypeIns, r.Credit, r.Row.Grade,
                 ErndCrdMat = Points(r.Row.Grade) > 0 ? r.Credit : 0,
                 RegistredCrd = semester.Sum(o => o.Credit), TErndCrd = Earned(semester), SemesterGPA = Gpa(semester),
