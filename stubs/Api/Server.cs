@@ -1,7 +1,6 @@
 // Stand-in of the school's API server (ASP.NET Core minimal API), for the app's Services/ApiServices:
 // tokens, accounts, photos, password reset by a printed mail, the student records and documents.
 using System.Collections.Concurrent;
-using System.Net;
 using System.Security.Cryptography;
 
 namespace SchoolApi;
@@ -59,8 +58,7 @@ public static class Server
             sessions[token] = new Session(account.Matricule, DateTime.UtcNow + tokenLifetime);
             return Results.Json(new Dictionary<string, object>
             {
-                ["access_token"] = token, ["token_type"] = "bearer", ["expires_in"] = (int)tokenLifetime.TotalSeconds,
-                ["userName"] = account.Matricule, ["Role"] = person.Role, ["TypeEtbls"] = person.TypeEtbls,
+                ["access_token"] = token, ["Role"] = person.Role, ["TypeEtbls"] = person.TypeEtbls,
             });
         });
 

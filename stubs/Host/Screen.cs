@@ -10,7 +10,7 @@ namespace EvraBex.Host;
 public static class Screen
 {
     /// <summary>A visible element as printed, with the list row it stands in (if any).</summary>
-    record Item(Element Element, string Text, ItemsView List = null, Cell Cell = null, int Row = 0);
+    record Item(Element Element, string Text, Cell Cell = null, int Row = 0);
 
     public static Page Page => Platform.Shell.CurrentPage;
 
@@ -47,15 +47,15 @@ public static class Screen
     static List<Item> Items(Page page)
     {
         var items = new List<Item>();
-        Walk(page, items, null, 0);
+        Walk(page, items, 0);
         return items;
     }
 
-    static void Walk(Element element, List<Item> items, ItemsView list, int row)
+    static void Walk(Element element, List<Item> items, int row)
     {
         if (element is VisualElement { IsVisible: false })
             return;
-        void Add(string text) => items.Add(new Item(element, text, null, null, row));
+        void Add(string text) => items.Add(new Item(element, text, null, row));
         switch (element)
         {
             case PDFView pdf: Add($"document: {pdf.Uri}{(pdf.IsPDF ? " (pdf)" : "")}"); return;
@@ -81,7 +81,7 @@ public static class Screen
                 return;
         }
         foreach (var child in ((IVisualTreeElement)element).GetVisualChildren().OfType<Element>().ToList())
-            Walk(child, items, list, row);
+            Walk(child, items, row);
     }
 
     static void Rows(IEnumerable source, DataTemplate template, BindableObject list, DataTemplate header, DataTemplate footer, bool grouped, List<Item> items)
@@ -111,10 +111,10 @@ public static class Screen
         ((BindableObject)content).BindingContext = item;
         var view = content is ViewCell cell ? cell.View : (View)content;
         if (row > 0)
-            items.Add(new Item(view, $"#{row}", list as ItemsView, content as Cell, row));
-        Walk(view, items, list as ItemsView, row);
+            items.Add(new Item(view, $"#{row}", content as Cell, row));
+        Walk(view, items, row);
         if (content is Cell { ContextActions.Count: > 0 } withActions && row > 0)
-            items.Add(new Item(view, "actions: " + string.Join(" ", withActions.ContextActions.Select(a => $"[{a.Text}]")), null, withActions, row));
+            items.Add(new Item(view, "actions: " + string.Join(" ", withActions.ContextActions.Select(a => $"[{a.Text}]")), withActions, row));
     }
 
     static string ButtonText(Button button) =>
