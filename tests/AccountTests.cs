@@ -91,8 +91,9 @@ public class AccountTests : AppTest
         Assert.Equal("P001", Settings.UserName);
 
         Settings.NSes = "";
-        Do("menu Info. User", "tap Refresh");
+        var refreshed = Do("menu Info. User", "tap Refresh");
         Assert.Equal("2024", Settings.NSes);
+        Assert.Contains("Maître assistant", refreshed);
     }
 
     [Fact]

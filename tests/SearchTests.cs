@@ -31,13 +31,13 @@ public class SearchTests : AppTest
     [Fact]
     public void TeacherSearchOpensTheTeachersProfile()
     {
-        Login("P001", "mounir2024");
+        Login("E2002", "omar2024");
         var found = Do("menu Search Teacher", "type Last Name man", "tap Search");
         Assert.Contains("1: teacher(s) found", found);
         Assert.Contains("#1 P002 | Rim Mansour | rim@school.example", found);
         var profile = Do("tap Profile 1");
         Assert.Contains("Rim Mansour / Matricule: P002", profile);
-        Assert.Contains("Professeur", profile);
+        Assert.Contains("Grade\nProfesseur", profile);
     }
 
     [Fact]

@@ -292,29 +292,7 @@ namespace EvraBex.ViewModels
         {
             get
             {
-                return new Command(async () =>
-                {
-                    ParamUserModel User = null;
-                    List<ParamUserModel> LParmUser = new List<ParamUserModel>();
-                    LParmUser = await _apiServices.GetUserInfo(Settings.AccessToken, Settings.UserName, Settings.UserName);
-                    User = LParmUser[0];
-                    LibInstitut = User.LibInstitut;
-                    Username = User.Username;
-                    CIN = User.CIN;
-                    Email = User.Email;
-                    CodeClasse = User.CodeClasse;
-                    Matricule = User.Matricule;
-                    Opt = User.Opt;
-                    Niveau = User.Niveau;
-                    Settings.NSes = User.NumSess;
-                    Settings.AliasIns = User.AliasInstitut;
-                    // An empty email only produces a warning; the rest of the profile is still
-                    // shown.
-                    if (String.IsNullOrEmpty(User.Email))
-                        Message = "Votre dossier de scolarité ne mentionne pas d'adresse Mail, Veuillez contacter le service scolarité pour mettre à jour vote EMail";
-                    else
-                        Message = "";
-                });
+                return new Command(async () => await Charger(Settings.UserName, Settings.Role));
             }
         }
         /// <summary>

@@ -120,7 +120,7 @@ public static class Server
             if (Caller(ctx) is not Person caller)
                 return Results.Json(new[] { new { Username = "Error" } });
             var p = data.Person(Matricule);
-            if (p == null || (caller.Role == "Student" && caller.Matricule != p.Matricule))
+            if (p == null || (caller.Role == "Student" && p.Role == "Student" && caller.Matricule != p.Matricule))
                 return Results.Json(Array.Empty<object>());
             var i = data.Institution(p);
             return Results.Json(new[] { new
@@ -134,7 +134,7 @@ public static class Server
             if (Caller(ctx) is not Person caller)
                 return Results.Json(new[] { new { Username = "Error" } });
             var account = data.Account(Matricule);
-            if (account?.Photo == null || (caller.Role == "Student" && caller.Matricule != Matricule))
+            if (account?.Photo == null || (caller.Role == "Student" && data.Person(Matricule)?.Role == "Student" && caller.Matricule != Matricule))
                 return Results.Json(Array.Empty<object>());
             return Results.Json(new[] { new { Username = Matricule, ProfilePicture = account.Photo } });
         });
