@@ -37,6 +37,11 @@ public class AccountTests : AppTest
         Assert.Contains("Error: The user name or password is incorrect.", Do("type Password nope", "tap Login"));
         Assert.Contains("Vérifier la connexion INTERNET", Do("offline", "type Password amine2024", "tap Login"));
         Assert.StartsWith("== Login ==", Do("show"));
+
+        StopApi();
+        var screen = Do("online", "tap Login");
+        Assert.Contains("Connection refused", screen);
+        Assert.DoesNotContain("(busy)", screen);
     }
 
     [Fact]
@@ -45,8 +50,11 @@ public class AccountTests : AppTest
         var photo = Path.Combine(Folder, "face.jpg");
         File.WriteAllBytes(photo, new byte[321]);
         var screen = Do("tap Register", "type Matricule E1003", "type CIN 08345678", "date Date of birth 2004-03-02",
-            "type Password pw1", "type Confirm password pw1", "pick Role Student", $"photo {photo}", "tap Pick photo", "tap Register");
-        Assert.Contains("Success :)", screen);
+            "type Password pw1", "type Confirm password pw1", "pick Role Student", "tap Pick photo", $"photo {photo}", "tap Pick photo");
+        Assert.Contains("image: 321 bytes", screen);
+        Assert.Contains("image: 321 bytes", Do("tap Take photo"));
+        Assert.Equal(321, new FileInfo(Path.Combine(Folder, "cache", "face.jpg")).Length);
+        Assert.Contains("Success :)", Do("tap Register"));
 
         screen = Do("go //LoginPage", "type Matricule E1003", "type Password pw1", "tap Login", "tap refreshcc");
         Assert.Contains("Youssef Haddad / Matricule: E1003", screen);
@@ -62,6 +70,11 @@ public class AccountTests : AppTest
         Assert.Contains("No record matches", Do("type Confirm password pw1", "type CIN 1", "tap Register"));
         Assert.Contains("Success :)", Do("type CIN 08345678", "tap Register"));
         Assert.Contains("An account already exists", Do("tap Register"));
+
+        StopApi();
+        var screen = Do("tap Register");
+        Assert.Contains("Connection refused", screen);
+        Assert.DoesNotContain("(busy)", screen);
     }
 
     [Fact]
@@ -94,6 +107,9 @@ public class AccountTests : AppTest
         var refreshed = Do("menu Info. User", "tap Refresh");
         Assert.Equal("2024", Settings.NSes);
         Assert.Contains("Maître assistant", refreshed);
+
+        Platform.Start(Folder, ApiAddress);
+        Assert.Contains("Maître assistant", Do("menu Info. User"));
     }
 
     [Fact]

@@ -38,6 +38,8 @@ public abstract class AppTest : IDisposable
 
     protected static string Flyout() => Screen.Execute("flyout");
 
+    protected void StopApi() => api.StopAsync().GetAwaiter().GetResult();
+
     public void Dispose()
     {
         api.StopAsync().GetAwaiter().GetResult();

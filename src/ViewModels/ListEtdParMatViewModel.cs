@@ -185,8 +185,7 @@ namespace EvraBex.ViewModels
             }
             catch (Exception ex)
             {
-
-
+                IsBusy = false;
             }
 
         }
@@ -208,7 +207,7 @@ namespace EvraBex.ViewModels
 
                 IsBusy = false;
             }
-            catch (Exception ex) { }
+            catch (Exception ex) { IsBusy = false; ListEtd = null; }
 
 
 

@@ -119,7 +119,7 @@ namespace EvraBex.ViewModels
 
                 IsBusy = false;
             }
-            catch (Exception ex) { }
+            catch (Exception ex) { IsBusy = false; ListEtd = null; }
 
 
 

@@ -114,6 +114,8 @@ namespace EvraBex.ViewModels
                                 }
                                 catch (Exception ex)
                                 {
+                                    IsBusy = false;
+                                    Message = ex.Message;
                                 }
 
                             });

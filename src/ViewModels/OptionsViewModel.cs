@@ -111,7 +111,7 @@ namespace EvraBex.ViewModels
                 IsBusy = false;
             }
             catch (Exception ex)
-            { }
+            { IsBusy = false; PLE = null; }
             
 
         }

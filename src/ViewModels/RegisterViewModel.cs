@@ -169,10 +169,11 @@ namespace EvraBex.ViewModels
                                 {
                                     using (var ms = new MemoryStream())
                                     {
-                                        FileImg!.GetStream().CopyTo(ms);
+                                        using (var img = FileImg!.GetStream())
+                                            img.CopyTo(ms);
                                         return ms;
                                     }
-                                }))().ToArray(), Settings.UserName + ".jpg", FileSystem.Current.AppDataDirectory);
+                                }))().ToArray(), Settings.UserName.Replace('/', '-') + ".jpg", FileSystem.Current.AppDataDirectory);
                             }
 
 
@@ -190,7 +191,8 @@ namespace EvraBex.ViewModels
                     }
                     catch (Exception ex)
                     {
-                        
+                        IsBusy = false;
+                        Message = ex.Message;
                     }
                 });
             }
@@ -223,6 +225,8 @@ namespace EvraBex.ViewModels
                         if (MediaPicker.Default.IsCaptureSupported)
                         {
                             FileResult FileImg = await MediaPicker.Default.PickPhotoAsync();
+                            if (FileImg == null)
+                                return;
                             this.FileImg = new MediaFile(FileImg.FullPath, () => File.OpenRead(FileImg.FullPath));
 
                             var localFilePath = Path.Combine(FileSystem.AppDataDirectory, Username.Replace('/', '-') + ".jpg");
@@ -236,7 +240,7 @@ namespace EvraBex.ViewModels
                                         IsBusy = true;
                                         ImageSource _image = ImageSource.FromStream((new Func<Stream>(() =>
                                         {
-                                            return sourceStream;
+                                            return File.OpenRead(FileImg.FullPath);
                                         })));
 
                                         Image = _image;
@@ -282,8 +286,9 @@ namespace EvraBex.ViewModels
                                 var localFilePath = Path.Combine(FileSystem.CacheDirectory, FileImg.FileName);
                                 IsBusy = true;
                                 using (var sourceStream = await FileImg.OpenReadAsync())
-                                using (File.OpenWrite(localFilePath))
+                                using (var localFileStream = File.OpenWrite(localFilePath))
                                 {
+                                    await sourceStream.CopyToAsync(localFileStream);
                                     if (FileImg == null)
                                     {
                                         await Application.Current.MainPage.DisplayAlert("Error",
@@ -293,7 +298,7 @@ namespace EvraBex.ViewModels
 
                                     ImageSource _image = ImageSource.FromStream((new Func<Stream>(() =>
                                     {
-                                        return sourceStream;
+                                        return File.OpenRead(FileImg.FullPath);
                                     })));
 
                                     

@@ -99,7 +99,6 @@ namespace EvraBex.ViewModels
                 else
                 if (await _apiServices.SendMailResetPWAsync(Matricule))
                 {
-                    Settings.Password = Password;
                     Message = "Consult your EMAIL for the Token, it is only valid for 15 min";
                 }
                 else

@@ -374,12 +374,12 @@ namespace EvraBex.ViewModels
                 }
 
 
-                // The cached photo is the file "<User>.jpg" in the app data directory. When there
-                // is none, AfficheIMG is set to null so a photo from a previously shown profile
-                // does not stay on screen.
-                if (await PCLHelper.IsFileExist(User + ".jpg", Microsoft.Maui.Storage.FileSystem.Current.AppDataDirectory))
+                // The cached photo is the file "<User>.jpg" ('/' made '-') in the app data
+                // directory. When there is none, AfficheIMG is set to null so a photo from a
+                // previously shown profile does not stay on screen.
+                if (await PCLHelper.IsFileExist(User.Replace('/', '-') + ".jpg", Microsoft.Maui.Storage.FileSystem.Current.AppDataDirectory))
                 {
-                    AfficheIMG = await PCLHelper.LoadImageV2(null, User + ".jpg", Microsoft.Maui.Storage.FileSystem.Current.AppDataDirectory);
+                    AfficheIMG = await PCLHelper.LoadImageV2(null, User.Replace('/', '-') + ".jpg", Microsoft.Maui.Storage.FileSystem.Current.AppDataDirectory);
                 }
                 else
                 {
@@ -453,7 +453,7 @@ namespace EvraBex.ViewModels
                             AfficheIMG = txtbyte;
                             // The file is named after the Username the service returns, not the
                             // Matricule used in the request.
-                            await PCLHelper.SaveImage(AfficheIMG, photo[0].Username + ".jpg", Microsoft.Maui.Storage.FileSystem.Current.AppDataDirectory);
+                            await PCLHelper.SaveImage(AfficheIMG, photo[0].Username.Replace('/', '-') + ".jpg", Microsoft.Maui.Storage.FileSystem.Current.AppDataDirectory);
                         }
                         else
                             await App.Current.MainPage.DisplayAlert("<<->>.", "Ce profil ne posséde pas de photo.", "OK");
@@ -461,8 +461,7 @@ namespace EvraBex.ViewModels
                     }
                     catch (Exception ex)
                     {
-
-
+                        await App.Current.MainPage.DisplayAlert("Error", "Could not get image, please try again", "OK");
                     }
                     // Reached on success, on "no photo" and after a caught exception, so the
                     // indicator is always cleared except on the early return above.
@@ -504,10 +503,11 @@ namespace EvraBex.ViewModels
 
                                 sourceStream.CopyTo(sr);
                                 sourceStream.Position = 0;
+                                sourceStream.CopyTo(localFileStream);
                                 AfficheIMG = ((MemoryStream)sr).ToArray();
                                 // The local copy is written before the upload, so the new photo
                                 // stays cached and shown even if the update call then fails.
-                                await PCLHelper.SaveImage(AfficheIMG, Settings.UserName + ".jpg", FileSystem.Current.AppDataDirectory);
+                                await PCLHelper.SaveImage(AfficheIMG, Settings.UserName.Replace('/', '-') + ".jpg", FileSystem.Current.AppDataDirectory);
                                 filePath = photo.FullPath;
                                 // Requires Charger to have filled Matricule and CIN. If either is
                                 // still null, TrimEnd throws and the catch below shows the generic
@@ -577,6 +577,7 @@ namespace EvraBex.ViewModels
                                     sourceStream.CopyTo(sr);
 
                                     sourceStream.Position = 0;
+                                    sourceStream.CopyTo(localFileStream);
                                     AfficheIMG = ((MemoryStream)sr).ToArray();
                                     // A '/' in the user name would be read as a directory
                                     // separator, so it is replaced with '-' to keep the file name

@@ -13,11 +13,11 @@ public partial class UserInfo : ContentPage
     public string _Matricule;
     public string Matricule
     {
-        get { return _Matricule; }
+        get { return _Matricule ?? Settings.UserName; }
         set
         {
-            // Null falls back to the signed-in user's name, so opening the page with no query
-            // shows the current user's own profile.
+            // Null, or no query at all, falls back to the signed-in user's name, so opening the page
+            // with no query shows the current user's own profile.
             if (value != null)
                 _Matricule = Uri.UnescapeDataString(value);
             else
@@ -28,7 +28,7 @@ public partial class UserInfo : ContentPage
     public string _Role;
     public string Role
     {
-        get { return _Role; }
+        get { return _Role ?? Settings.Role; }
         set
         {
             if (value != null)
