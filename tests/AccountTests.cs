@@ -50,7 +50,7 @@ public class AccountTests : AppTest
         var photo = Path.Combine(Folder, "face.jpg");
         File.WriteAllBytes(photo, new byte[321]);
         var screen = Do("tap Register", "type Matricule E1003", "type CIN 08345678", "date Date of birth 2004-03-02",
-            "type Password pw1", "type Confirm password pw1", "pick Role Student", "tap Pick photo", $"photo {photo}", "tap Pick photo");
+            "type Password pw1", "type Confirm password pw1", "pick Role Student", $"photo {photo}", "tap Pick photo");
         Assert.Contains("image: 321 bytes", screen);
         Assert.Contains("image: 321 bytes", Do("tap Take photo"));
         Assert.Equal(321, new FileInfo(Path.Combine(Folder, "cache", "face.jpg")).Length);
