@@ -42,7 +42,7 @@ public abstract class AppTest : IDisposable
 
     public void Dispose()
     {
-        api.StopAsync().GetAwaiter().GetResult();
+        StopApi();
         Directory.Delete(Folder, true);
     }
 }
