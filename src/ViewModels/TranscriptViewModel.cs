@@ -138,10 +138,9 @@ namespace EvraBex.ViewModels
                 if (Trans == null)
                 {
                     await Application.Current.MainPage.DisplayAlert("...", "Transcript not available", "OK");
-                    return;
                 }
 
-                if (Trans.Count > 0)
+                if (Trans?.Count > 0)
                 {
                     SemesterGPA = Trans[0].SemesterGPA;
                     TCumRegistredCrd = Trans[0].TCumRegistredCrd;
