@@ -165,15 +165,12 @@ namespace EvraBex.ViewModels
                             Settings.Role = Role;
                             if (FileImg != null)
                             {
-                                await PCLHelper.SaveImage((new Func<MemoryStream>(() =>
+                                using (var ms = new MemoryStream())
                                 {
-                                    using (var ms = new MemoryStream())
-                                    {
-                                        using (var img = FileImg!.GetStream())
-                                            img.CopyTo(ms);
-                                        return ms;
-                                    }
-                                }))().ToArray(), Settings.UserName.Replace('/', '-') + ".jpg", FileSystem.Current.AppDataDirectory);
+                                    using (var img = FileImg.GetStream())
+                                        img.CopyTo(ms);
+                                    await PCLHelper.SaveImage(ms.ToArray(), Settings.UserName.Replace('/', '-') + ".jpg", FileSystem.Current.AppDataDirectory);
+                                }
                             }
 
 
@@ -238,12 +235,7 @@ namespace EvraBex.ViewModels
                                     if (FileImg != null)
                                     {
                                         IsBusy = true;
-                                        ImageSource _image = ImageSource.FromStream((new Func<Stream>(() =>
-                                        {
-                                            return File.OpenRead(FileImg.FullPath);
-                                        })));
-
-                                        Image = _image;
+                                        Image = ImageSource.FromStream(() => File.OpenRead(FileImg.FullPath));
                                         IsBusy = false;
                                     }
                                 }
@@ -296,13 +288,7 @@ namespace EvraBex.ViewModels
                                         return;
                                     }
 
-                                    ImageSource _image = ImageSource.FromStream((new Func<Stream>(() =>
-                                    {
-                                        return File.OpenRead(FileImg.FullPath);
-                                    })));
-
-                                    
-                                    Image = _image;
+                                    Image = ImageSource.FromStream(() => File.OpenRead(FileImg.FullPath));
                                 }
 
                                 
