@@ -60,16 +60,16 @@ namespace EvraBex.ViewModels
                 OnPropertyChanged("LibInstitut");
             }
         }
-        string AliasIns = null;
+        string aliasInstitut = null;
         public string AliasInstitut
         {
-            get { return AliasIns; }
+            get { return aliasInstitut; }
             set
             {
-                if (AliasIns == value)
+                if (aliasInstitut == value)
                     return;
 
-                AliasIns = value;
+                aliasInstitut = value;
                 OnPropertyChanged("AliasInstitut");
             }
         }
@@ -484,8 +484,7 @@ namespace EvraBex.ViewModels
                 {
                     try
                     {
-                        bool isOK = Microsoft.Maui.Media.MediaPicker.Default.IsCaptureSupported;
-                        if (isOK)
+                        if (Microsoft.Maui.Media.MediaPicker.Default.IsCaptureSupported)
                         {
                             var photo = await Microsoft.Maui.Media.MediaPicker.Default.PickPhotoAsync();
                             // A cancelled pick returns null and leaves the current photo and
@@ -498,13 +497,13 @@ namespace EvraBex.ViewModels
                             string localFilePath = Path.Combine(FileSystem.CacheDirectory, photo.FileName);
                             using (var sourceStream = await photo.OpenReadAsync())
                             using (var localFileStream = File.OpenWrite(localFilePath))
-                            using (Stream sr = new MemoryStream())
+                            using (var sr = new MemoryStream())
                             {
 
                                 sourceStream.CopyTo(sr);
                                 sourceStream.Position = 0;
                                 sourceStream.CopyTo(localFileStream);
-                                AfficheIMG = ((MemoryStream)sr).ToArray();
+                                AfficheIMG = sr.ToArray();
                                 // The local copy is written before the upload, so the new photo
                                 // stays cached and shown even if the update call then fails.
                                 await PCLHelper.SaveImage(AfficheIMG, Settings.UserName.Replace('/', '-') + ".jpg", FileSystem.Current.AppDataDirectory);
@@ -557,8 +556,7 @@ namespace EvraBex.ViewModels
 
                     try
                     {
-                        bool isOK = Microsoft.Maui.Media.MediaPicker.Default.IsCaptureSupported;
-                        if (isOK)
+                        if (Microsoft.Maui.Media.MediaPicker.Default.IsCaptureSupported)
                         {
 
                             var photo = await Microsoft.Maui.Media.MediaPicker.Default.CapturePhotoAsync();
@@ -578,7 +576,7 @@ namespace EvraBex.ViewModels
 
                                     sourceStream.Position = 0;
                                     sourceStream.CopyTo(localFileStream);
-                                    AfficheIMG = ((MemoryStream)sr).ToArray();
+                                    AfficheIMG = sr.ToArray();
                                     // A '/' in the user name would be read as a directory
                                     // separator, so it is replaced with '-' to keep the file name
                                     // to a single path segment.
