@@ -94,7 +94,7 @@ namespace EvraBex.ViewModels
 
 
 
-                GroupedData = Trans.OrderBy(p => p.AnnUniv).GroupBy(p => p.AnnUniv.ToString()).Select(p => new ObservableGroupCollection<string, Transcript>(p)).ToList();
+                GroupedData = Trans.OrderBy(p => p.AnnUniv).GroupBy(p => p.AnnUniv).Select(p => new ObservableGroupCollection<string, Transcript>(p)).ToList();
 
 
 

@@ -86,8 +86,8 @@ namespace EvraBex.ViewModels
                        
 
 
-                                        if (token.ToString().Substring(0, 5) == "Error")
-                                            Message = token.ToString();
+                                        if (token.Substring(0, 5) == "Error")
+                                            Message = token;
                                         else
                                         {
                                             Settings.AccessToken = token;

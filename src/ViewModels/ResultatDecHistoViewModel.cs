@@ -46,9 +46,9 @@ namespace EvraBex.ViewModels
             {
                 return new Command(async () =>
                 {
-                    string _stcode = Settings.AccessToken;
+                    string token = Settings.AccessToken;
                     IsBusy = true;
-                    ResultatDecs = await _apiServices.GetHistoDec(_stcode, Settings.UserName);
+                    ResultatDecs = await _apiServices.GetHistoDec(token, Settings.UserName);
                     IsBusy = false;
                     if (ResultatDecs == null)
                     {

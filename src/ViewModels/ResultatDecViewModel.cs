@@ -49,8 +49,8 @@ namespace EvraBex.ViewModels
                 {
                     IsBusy = true;
 
-                    string _stcode = Settings.AccessToken;
-                    ResultatDecs = await _apiServices.GetResultatDec(_stcode,Settings.UserName, Settings.NSes);
+                    string token = Settings.AccessToken;
+                    ResultatDecs = await _apiServices.GetResultatDec(token,Settings.UserName, Settings.NSes);
                     IsBusy = false;
                     if (ResultatDecs == null)
                     {

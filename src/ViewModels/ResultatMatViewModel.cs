@@ -47,8 +47,8 @@ namespace EvraBex.ViewModels
                 return new Command(async () =>
                 {
                     IsBusy = true;
-                    string _stcode = Settings.AccessToken;
-                    ResultatMats = await _apiServices.GetResultatMat(1,_stcode, Settings.UserName, "%", "%", "%", "%", Settings.NSes, "%");
+                    string token = Settings.AccessToken;
+                    ResultatMats = await _apiServices.GetResultatMat(1,token, Settings.UserName, "%", "%", "%", "%", Settings.NSes, "%");
                     IsBusy = false;
                     if (ResultatMats == null)
                     {

@@ -133,8 +133,8 @@ namespace EvraBex.ViewModels
                         M = "3";
                         break;
                 }
-                string _stcode = Settings.AccessToken;
-                Trans = await _apiServices.GetTrancript(_stcode, Settings.UserName, Settings.NSes, M);
+                string token = Settings.AccessToken;
+                Trans = await _apiServices.GetTrancript(token, Settings.UserName, Settings.NSes, M);
                 if (Trans == null)
                 {
                     await Application.Current.MainPage.DisplayAlert("...", "Transcript not available", "OK");
