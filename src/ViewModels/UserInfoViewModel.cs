@@ -377,9 +377,9 @@ namespace EvraBex.ViewModels
                 // The cached photo is the file "<User>.jpg" ('/' made '-') in the app data
                 // directory. When there is none, AfficheIMG is set to null so a photo from a
                 // previously shown profile does not stay on screen.
-                if (await PCLHelper.IsFileExist(User.Replace('/', '-') + ".jpg", Microsoft.Maui.Storage.FileSystem.Current.AppDataDirectory))
+                if (await PCLHelper.IsFileExist(User.Replace('/', '-') + ".jpg", FileSystem.Current.AppDataDirectory))
                 {
-                    AfficheIMG = await PCLHelper.LoadImageV2(null, User.Replace('/', '-') + ".jpg", Microsoft.Maui.Storage.FileSystem.Current.AppDataDirectory);
+                    AfficheIMG = await PCLHelper.LoadImageV2(null, User.Replace('/', '-') + ".jpg", FileSystem.Current.AppDataDirectory);
                 }
                 else
                 {
@@ -453,7 +453,7 @@ namespace EvraBex.ViewModels
                             AfficheIMG = txtbyte;
                             // The file is named after the Username the service returns, not the
                             // Matricule used in the request.
-                            await PCLHelper.SaveImage(AfficheIMG, photo[0].Username.Replace('/', '-') + ".jpg", Microsoft.Maui.Storage.FileSystem.Current.AppDataDirectory);
+                            await PCLHelper.SaveImage(AfficheIMG, photo[0].Username.Replace('/', '-') + ".jpg", FileSystem.Current.AppDataDirectory);
                         }
                         else
                             await App.Current.MainPage.DisplayAlert("<<->>.", "Ce profil ne posséde pas de photo.", "OK");
@@ -484,9 +484,9 @@ namespace EvraBex.ViewModels
                 {
                     try
                     {
-                        if (Microsoft.Maui.Media.MediaPicker.Default.IsCaptureSupported)
+                        if (MediaPicker.Default.IsCaptureSupported)
                         {
-                            var photo = await Microsoft.Maui.Media.MediaPicker.Default.PickPhotoAsync();
+                            var photo = await MediaPicker.Default.PickPhotoAsync();
                             // A cancelled pick returns null and leaves the current photo and
                             // message untouched.
                             if (photo == null)
@@ -556,10 +556,10 @@ namespace EvraBex.ViewModels
 
                     try
                     {
-                        if (Microsoft.Maui.Media.MediaPicker.Default.IsCaptureSupported)
+                        if (MediaPicker.Default.IsCaptureSupported)
                         {
 
-                            var photo = await Microsoft.Maui.Media.MediaPicker.Default.CapturePhotoAsync();
+                            var photo = await MediaPicker.Default.CapturePhotoAsync();
                             // The message is cleared even when the capture is cancelled and photo
                             // is null.
                             Message = "";
